@@ -114,32 +114,27 @@ namespace Daldarix.Applications.OfflineRendererConsole {
 			}
 
 			RenderingExecutor renderingExecutor = documentContext.GetService<RenderingExecutor>();
-			int exitcode = renderingExecutor.DoOfflineRendering();
-
-			return exitcode;
+			return renderingExecutor.DoOfflineRendering();
 		}
 
 		private EventWaitHandle CreateSharedEventWaitHandle(string signalName) {
 			var eventWaitHandleSecurity = new EventWaitHandleSecurity();
-			EventWaitHandleAccessRule eventWaitHandleAccessRule = null;
 			// Authenticated users get full control so processes at other elevation levels can open
 			// and set the event.
-			eventWaitHandleAccessRule =
+			var eventWaitHandleAccessRule =
 				new EventWaitHandleAccessRule(
 					new SecurityIdentifier(WellKnownSidType.AuthenticatedUserSid, null), //we need to add this to workaround the UAC problem
 					EventWaitHandleRights.FullControl,
 					AccessControlType.Allow);
 			eventWaitHandleSecurity.AddAccessRule(eventWaitHandleAccessRule);
 			bool bCreatedNewHandle;
-			var ewh = new EventWaitHandle(
+			return new EventWaitHandle(
 				false,
 				EventResetMode.AutoReset,
 				signalName,
 				out bCreatedNewHandle,
 				eventWaitHandleSecurity
 				);
-
-			return ewh;
 		}
 
 		/// <summary>
