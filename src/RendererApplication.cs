@@ -21,7 +21,7 @@ namespace Daldarix.Applications.OfflineRendererConsole {
 		private static readonly Guid AppMutexGuid = new Guid("D65EF28A-1E3A-4F1A-82C3-005045E71450");
 		private static readonly Guid TerminateGuid = new Guid("ECC5F05B-5879-4610-AE58-518C7346FCA7");
 
-		private static System.Threading.Mutex appMutex;
+		private static Mutex appMutex;
 		private EventWaitHandle dieHandle;
 
 		private readonly SwxLicenseController licenseController = new SwxLicenseController(null);
